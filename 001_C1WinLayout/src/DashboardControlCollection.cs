@@ -1,4 +1,3 @@
-using C1.Win.SplitLayout;
 using System;
 using System.Collections;
 using System.ComponentModel;
@@ -144,14 +143,17 @@ namespace C1.Win.Layout
 
     internal class DashboardLayoutControlCollection : Control.ControlCollection
     {
-        private ILayout _layout;
         /// <summary>
         /// The owner is the layout's container, so every control added through this collection goes
         /// through the wrapping rules below.
         /// </summary>
-        internal DashboardLayoutControlCollection(ILayout layout) : base((Control)layout.Container) 
+        internal DashboardLayoutControlCollection(DashboardFlowLayoutControl owner) : base(owner) 
         {
-            _layout = layout;
+        }
+
+        private ILayout Layout
+        {
+            get { return ((DashboardFlowLayoutControl)Owner).OwnerLayout; }
         }
 
         public override void Add(Control value)
@@ -171,7 +173,7 @@ namespace C1.Win.Layout
             else
             {
                 // auto wrap control in panel if not a panel
-                var child = (Control)_layout.CreateItemContainer(Guid.NewGuid().ToString());
+                var child = (Control)Layout.CreateItemContainer(Guid.NewGuid().ToString());
                 if (changeService != null)
                     changeService.OnComponentChanging(value, null);
                 child.Controls.Add(value);

@@ -13,12 +13,14 @@ namespace C1.Win.Layout
 	/// </summary>
 	internal class DashboardTableLayoutControlCollection : TableLayoutControlCollection
 	{
-		private ILayout _layout;
-
-		internal DashboardTableLayoutControlCollection(ILayout layout)
-			: base((TableLayoutPanel)layout.Container)
+		internal DashboardTableLayoutControlCollection(DashboardTableLayoutControl owner)
+			: base(owner)
 		{
-			_layout = layout;
+		}
+
+		private ILayout Layout
+		{
+			get { return ((DashboardTableLayoutControl)Owner).OwnerLayout; }
 		}
 
 		public override void Add(Control value)
@@ -39,7 +41,7 @@ namespace C1.Win.Layout
 			{
 			    // Each container gets a fresh GUID string as its identifier, so two adds of the
 			    // same control type never share a container.
-			    var container = (Control)_layout.CreateItemContainer(Guid.NewGuid().ToString());
+			    var container = (Control)Layout.CreateItemContainer(Guid.NewGuid().ToString());
                 if (components != null)
                     components.OnComponentChanging(value, null);
                 // The control goes into the container, not into this collection; base.Add is

@@ -619,9 +619,18 @@ namespace C1.Win.Layout
 			_layout = layout;
 		}
 
+		/// <summary>
+		/// Mono creates the control collection in the base constructor, before the layout is set,
+		/// so the collection reads the layout from its owner when it needs it.
+		/// </summary>
+		internal ILayout OwnerLayout
+		{
+			get { return _layout; }
+		}
+
 		protected override Control.ControlCollection CreateControlsInstance()
 		{
-			return new DashboardTableLayoutControlCollection(_layout);
+			return new DashboardTableLayoutControlCollection(this);
 		}
 
 		/// <summary>

@@ -12,6 +12,7 @@ using C1.Win.Layout.Styles;
 
 namespace C1.Win.Layout
 {
+	using C1SplitContainer = global::C1.Win.C1SplitContainer.C1SplitContainer;
 	/// <summary>
 	/// Encapsulates a split area layout
 	/// NOTE: not to be used directly
@@ -649,9 +650,6 @@ namespace C1.Win.Layout
 			}
 			C1SplitterPanel iPanel = item.ItemContainer as C1SplitterPanel;
 			C1SplitterPanel oPanel = GetPanel(newItem, iPanel);
-			// The index is read before the move, so when both panels share one container the
-			// insert position can be off by one after the removal.
-			int iIndex = iPanel.SplitContainer.Panels.IndexOf(iPanel);
 
 			C1SplitContainer oldOwner = oPanel.SplitContainer;
 
@@ -662,6 +660,8 @@ namespace C1.Win.Layout
 				oldOwner.Panels.Remove(oPanel);
 				oldOwner.Panels.EndUpdate();
 			}
+			// The index is read after the move, so it holds when both panels share one container.
+			int iIndex = iPanel.SplitContainer.Panels.IndexOf(iPanel);
 
 			iPanel.SplitContainer.Panels.BeginUpdate();
 			iPanel.SplitContainer.Panels.Insert(((after) ? iIndex + 1 : iIndex), oPanel);

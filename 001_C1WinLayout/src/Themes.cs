@@ -9,6 +9,8 @@ namespace C1.Win.Layout
 {
 	#region Theme class
 
+    namespace Styles
+    {
     /// <summary>
     /// Groups the three style sections. Their property names must match the StyledPropertyInfo
     /// entries passed to the base constructor.
@@ -103,6 +105,7 @@ namespace C1.Win.Layout
             return clone;
         }
         #endregion
+    }
     }
 	#endregion
 
