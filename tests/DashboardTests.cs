@@ -13,14 +13,14 @@ using Xunit;
 namespace Tests
 {
 	/// <summary>
-	/// Jobs of the dashboard control, run on a shown form as a program uses it.
+	/// A dashboard on a shown form, used as a program uses it.
 	/// </summary>
-	public class DashboardTests : IDisposable
+	public abstract class DashboardFixture : IDisposable
 	{
-		private Form _form = new Form() { Size = new Size(640, 480) };
-		private C1DashboardLayout _dashboard = new C1DashboardLayout() { Dock = DockStyle.Fill };
+		protected Form _form = new Form() { Size = new Size(640, 480) };
+		protected C1DashboardLayout _dashboard = new C1DashboardLayout() { Dock = DockStyle.Fill };
 
-		public DashboardTests()
+		protected DashboardFixture()
 		{
 			_form.Controls.Add(_dashboard);
 			_form.Show();
@@ -31,21 +31,48 @@ namespace Tests
 			_form.Dispose();
 		}
 
-		private DashboardItem Add(string id)
+		/// <summary>
+		/// Adds an item holding a text box named after it and returns its container.
+		/// </summary>
+		protected Control Add(string id)
 		{
-			return _dashboard.Items.Add(id, new Control[] { new TextBox() { Name = id + "Box" } });
+			return (Control)_dashboard.Items.Add(id, new Control[] { new TextBox() { Name = id + "Box" } }).ItemContainer;
 		}
 
-		private string[] Ids()
+		protected Control Container(string id)
+		{
+			return (Control)_dashboard.Items[id].ItemContainer;
+		}
+
+		protected string[] Ids()
 		{
 			return _dashboard.Items.Select(x => x.Id).ToArray();
 		}
 
-		private Control Box(string id)
+		protected Control Box(string id)
 		{
 			return _dashboard.Controls.Find(id + "Box", true).Single();
 		}
 
+		/// <summary>
+		/// Puts the pointer at a point of the control and hands the dashboard's message filter the message.
+		/// </summary>
+		protected void Mouse(int message, Control control, int x, int y)
+		{
+			Cursor.Position = control.PointToScreen(new Point(x, y));
+			Message m = Message.Create(control.Handle, message, IntPtr.Zero, IntPtr.Zero);
+			_dashboard.PreFilterMessage(ref m);
+			Application.DoEvents();
+		}
+
+		protected const int Move = 0x200, Down = 0x201, Up = 0x202;
+	}
+
+	/// <summary>
+	/// Filling the dashboard, switching its layout type, a custom layout, saving and loading.
+	/// </summary>
+	public class DashboardTests : DashboardFixture
+	{
 		private class NewItem : DashboardItem
 		{
 			public NewItem(string id) : base(null, null, id, new Control[] { new TextBox() { Name = id + "Box" } })
@@ -61,7 +88,7 @@ namespace Tests
 			Add("c");
 			Assert.Equal(new[] { "a", "b", "c" }, Ids());
 			Assert.Equal("b", _dashboard.Items[1].Id);
-			Assert.Same(_dashboard.Items["b"].ItemContainer, Box("b").Parent);
+			Assert.Same(Container("b"), Box("b").Parent);
 			Assert.Equal(3, _dashboard.SplitLayoutControl.Panels.Count);
 
 			_dashboard.Items.InsertBefore("a", _dashboard.Items["c"]);
@@ -138,21 +165,21 @@ namespace Tests
 			_dashboard.Items.InsertBefore("a", _dashboard.Items["c"]);
 			_dashboard.LayoutType = LayoutType.Grid;
 			TableLayoutPanel grid = _dashboard.GridLayoutControl;
-			grid.SetCellPosition((Control)_dashboard.Items["a"].ItemContainer, new TableLayoutPanelCellPosition(2, 1));
-			grid.SetColumnSpan((Control)_dashboard.Items["b"].ItemContainer, 2);
+			grid.SetCellPosition(Container("a"), new TableLayoutPanelCellPosition(2, 1));
+			grid.SetColumnSpan(Container("b"), 2);
 			var stream = new MemoryStream();
 			_dashboard.SaveLayout(stream);
 
-			grid.SetCellPosition((Control)_dashboard.Items["a"].ItemContainer, new TableLayoutPanelCellPosition(0, 0));
-			grid.SetColumnSpan((Control)_dashboard.Items["b"].ItemContainer, 1);
+			grid.SetCellPosition(Container("a"), new TableLayoutPanelCellPosition(0, 0));
+			grid.SetColumnSpan(Container("b"), 1);
 			_dashboard.LayoutType = LayoutType.Split;
 			_dashboard.Items.InsertAfter("b", _dashboard.Items["c"]);
 			stream.Position = 0;
 			_dashboard.LoadLayout(stream);
 
 			Assert.Equal(LayoutType.Grid, _dashboard.LayoutType);
-			Assert.Equal(new TableLayoutPanelCellPosition(2, 1), grid.GetCellPosition((Control)_dashboard.Items["a"].ItemContainer));
-			Assert.Equal(2, grid.GetColumnSpan((Control)_dashboard.Items["b"].ItemContainer));
+			Assert.Equal(new TableLayoutPanelCellPosition(2, 1), grid.GetCellPosition(Container("a")));
+			Assert.Equal(2, grid.GetColumnSpan(Container("b")));
 			_dashboard.LayoutType = LayoutType.Split;
 			Assert.Equal(new[] { "c", "a", "b" }, Ids());
 		}

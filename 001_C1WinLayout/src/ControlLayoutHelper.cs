@@ -43,12 +43,13 @@ namespace C1.Win.Layout
 		private Dictionary<Control, ItemContainerProperties> _properties = new Dictionary<Control, ItemContainerProperties>();
 		private bool _initializing;
 		private Control _maximized;
-		private Rectangle _maximizedBounds;
+		private Size _maximizedSize;
 		private TableLayoutPanelCellPosition _maximizedCell;
 		private Size _maximizedSpan;
 		private List<Control> _hidden = new List<Control>();
 		private Control[] _initItemContainers = new Control[0];
 		private ContextMenuStrip _contextMenu;
+		private Control _selected;
 
 		#endregion
 
@@ -194,7 +195,7 @@ namespace C1.Win.Layout
 
 		/// <summary>
 		/// Returns the item container with this id, creating it in the layout's container when it is
-		/// missing.
+		/// missing. In a table a new container gets the first free cell, row by row.
 		/// </summary>
 		internal Control CreateItemContainer(string id)
 		{
@@ -203,6 +204,15 @@ namespace C1.Win.Layout
 			{
 				itemContainer = new Panel();
 				SetId(itemContainer, id);
+				TableLayoutPanel table = Control as TableLayoutPanel;
+				if (table != null)
+				{
+					int columns = Math.Max(1, table.ColumnCount);
+					int cell = 0;
+					while (table.GetControlFromPosition(cell % columns, cell / columns) != null)
+						cell++;
+					table.SetCellPosition(itemContainer, new TableLayoutPanelCellPosition(cell % columns, cell / columns));
+				}
 				Control.Controls.Add(itemContainer);
 			}
 			return itemContainer;
@@ -382,8 +392,10 @@ namespace C1.Win.Layout
 
 		internal void SelectItemContainer(object itemContainer)
 		{
-			if (IsItemContainer(itemContainer))
-				ApplyStyle((Control)itemContainer, true);
+			if (!IsItemContainer(itemContainer))
+				return;
+			_selected = (Control)itemContainer;
+			ApplyStyle(_selected, true);
 		}
 
 		internal void DeselectItemContainer(object itemContainer)
@@ -394,7 +406,8 @@ namespace C1.Win.Layout
 
 		/// <summary>
 		/// Returns <see cref="DashboardOptions.ContextMenuStrip"/>, or where none is set a menu that
-		/// acts on the item container whose tool icon opened it.
+		/// acts on the item container whose tool icon opened it: the one under the pointer, since a
+		/// tool icon shows or is reached only there.
 		/// </summary>
 		internal ContextMenuStrip GetContextMenuForToolIcon()
 		{
@@ -403,25 +416,18 @@ namespace C1.Win.Layout
 			if (_contextMenu == null)
 				_contextMenu = new ContextMenuStrip();
 			_contextMenu.Items.Clear();
+			Control itemContainer = _selected;
 			if (_maximized == null)
-				_contextMenu.Items.Add(Strings.ContextMenu.Maximize, null, (s, e) => Maximize(GetMenuItemContainer()));
+				_contextMenu.Items.Add(Strings.ContextMenu.Maximize, null, (s, e) => Maximize(itemContainer));
 			else
 				_contextMenu.Items.Add(Strings.ContextMenu.Restore, null, (s, e) => Restore());
-			_contextMenu.Items.Add(Strings.ContextMenu.Hide, null, (s, e) => GetMenuItemContainer().Visible = false);
+			_contextMenu.Items.Add(Strings.ContextMenu.Hide, null, (s, e) => itemContainer.Visible = false);
 			_contextMenu.Items.Add(Strings.ContextMenu.ShowAll, null, (s, e) =>
 			{
 				foreach (Control control in GetItemContainers())
 					control.Visible = true;
 			});
 			return _contextMenu;
-		}
-
-		private Control GetMenuItemContainer()
-		{
-			Control control = _contextMenu.SourceControl;
-			while (control != null && !IsItemContainer(control))
-				control = control.Parent;
-			return control;
 		}
 
 		#endregion
@@ -438,7 +444,7 @@ namespace C1.Win.Layout
 				return;
 			Restore();
 			_maximized = control;
-			_maximizedBounds = control.Bounds;
+			_maximizedSize = control.Size;
 			Control.SuspendLayout();
 			foreach (Control other in GetItemContainers())
 			{
@@ -457,10 +463,7 @@ namespace C1.Win.Layout
 				table.SetColumnSpan(control, Math.Max(table.ColumnCount, table.GetColumnWidths().Length));
 				table.SetRowSpan(control, Math.Max(table.RowCount, table.GetRowHeights().Length));
 			}
-			else if (Control is FlowLayoutPanel)
-			{
-				control.Size = Control.DisplayRectangle.Size - control.Margin.Size;
-			}
+			control.Size = Control.DisplayRectangle.Size - control.Margin.Size;
 			Control.ResumeLayout();
 			CaptionPanel.GetCaptionPanel(control)?.MakeMaximized(true);
 		}
@@ -479,10 +482,7 @@ namespace C1.Win.Layout
 				table.SetRowSpan(control, _maximizedSpan.Height);
 				table.SetCellPosition(control, _maximizedCell);
 			}
-			else if (Control is FlowLayoutPanel)
-			{
-				control.Size = _maximizedBounds.Size;
-			}
+			control.Size = _maximizedSize;
 			foreach (Control other in _hidden)
 				other.Visible = true;
 			_hidden.Clear();

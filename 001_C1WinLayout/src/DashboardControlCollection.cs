@@ -331,6 +331,7 @@ namespace C1.Win.Layout
         internal Styles.DashboardTheme Theme { get; set; }
         private SizeF _textSize = SizeF.Empty;
         private bool _suppressMoving;
+        private int _moved;
         private Button _maxRestButton;
         private Control _toolIcon;
         private ControlLayoutHelper _helper;
@@ -396,10 +397,14 @@ namespace C1.Win.Layout
             if (panel == null)
             {
                 panel = new CaptionPanel(helper) { Dock = DockStyle.Top, Height = 0, Theme = helper.Theme };
+                // Mono lays a control out as soon as it gets a parent, before docking has placed it;
+                // the panel's own layout waits until it is docked.
+                panel.SuspendLayout();
                 panel.Parent = itemContainer;
                 // SendToBack puts the panel last in docking order, so it takes the top edge ahead
                 // of the tile's other docked children.
                 panel.SendToBack();
+                panel.ResumeLayout(false);
                 // The panel starts at Height 0, so this first layout pass sets its real height and
                 // pushes the existing children down before the first paint.
                 panel.OnLayout(new LayoutEventArgs(panel, null)); // call OnLayout to make sure it gets last control/size update
@@ -472,9 +477,9 @@ namespace C1.Win.Layout
 
         private void Remove()
         {
-            // Undoes the shift OnLayout applied, moving siblings back up by the caption's height
-            // plus its top before the panel leaves the parent.
-            MoveControls(this.Parent, -(this.Height + this.Top));
+            // Undoes the shift OnLayout applied, moving siblings back up by as much as they were
+            // moved down before the panel leaves the parent.
+            MoveControls(this.Parent, -_moved);
             _suppressMoving = true;
             Parent = null;
             _suppressMoving = false;
@@ -487,6 +492,7 @@ namespace C1.Win.Layout
             {
                 return;
             }
+            _moved += diff;
             parent.SuspendLayout();
             foreach (Control control in parent.Controls)
             {
@@ -539,11 +545,11 @@ namespace C1.Win.Layout
                 if (!_suppressMoving)
                 {
                     _suppressMoving = true;
-                    // MoveControls shifts every sibling except this panel and the tool icon by the
-                    // height change plus this panel's top. For example, growing from 0 to 22 at
-                    // Top 0 pushes the other children down by 22, so content stays below the
-                    // caption.
-                    MoveControls(Parent, requestedHeight - Height + Top);
+                    // MoveControls shifts every sibling except this panel and the tool icon so that
+                    // they are moved down by the new height plus this panel's top in all. For
+                    // example, growing to 22 at Top 0 pushes the other children down by 22, so
+                    // content stays below the caption.
+                    MoveControls(Parent, requestedHeight + Top - _moved);
                     Height = requestedHeight;
                     _suppressMoving = false;
                 }
