@@ -20,6 +20,7 @@ namespace DashboardExample
 			Text = "Dashboard layout example";
 			Size = new Size(800, 500);
 			_dashboard.Options.ToolIconAppearance = ToolIconAppearance.UpperRight;
+			_dashboard.Styles.ItemContainer.BackColor = Color.White;
 			_dashboard.Items.Add("notes", new Control[] { new TextBox() { Multiline = true, Text = "Notes", Size = new Size(180, 60) } });
 			_dashboard.Items.Add("list", new Control[] { new ListBox() { DataSource = new[] { "North", "South", "East", "West" } } });
 			_dashboard.Items.Add("action", new Control[] { new Button() { Text = "Press", AutoSize = true } });

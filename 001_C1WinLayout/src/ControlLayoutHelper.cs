@@ -368,9 +368,12 @@ namespace C1.Win.Layout
 				caption.HideIcons();
 				return;
 			}
+			// The buttons are placed for the caption's present width; the maximized item shows its
+			// restore button in place of the tool icon.
+			bool maximized = itemContainer == _maximized;
+			caption.MakeMaximized(maximized);
 			caption.ShowIcons();
-			// The maximized item shows its restore button in place of the tool icon.
-			if (itemContainer == _maximized)
+			if (maximized)
 				caption.MakeMaximized(true);
 		}
 

@@ -397,17 +397,13 @@ namespace C1.Win.Layout
             if (panel == null)
             {
                 panel = new CaptionPanel(helper) { Dock = DockStyle.Top, Height = 0, Theme = helper.Theme };
-                // Mono lays a control out as soon as it gets a parent, before docking has placed it;
-                // the panel's own layout waits until it is docked.
-                panel.SuspendLayout();
                 panel.Parent = itemContainer;
                 // SendToBack puts the panel last in docking order, so it takes the top edge ahead
                 // of the tile's other docked children.
                 panel.SendToBack();
-                panel.ResumeLayout(false);
                 // The panel starts at Height 0, so this first layout pass sets its real height and
                 // pushes the existing children down before the first paint.
-                panel.OnLayout(new LayoutEventArgs(panel, null)); // call OnLayout to make sure it gets last control/size update
+                panel.PerformLayout(); // runs OnLayout to make sure it gets last control/size update; a direct OnLayout call stops Mono from moving the anchored buttons
                 panel.Invalidate(true); // need to have paint redone if one is disposed
             }
             return panel;
@@ -434,6 +430,9 @@ namespace C1.Win.Layout
             // handler is attached and one click never fires both maximize and restore.
             _maxRestButton.Click -= this.Maximize_Click;
             _maxRestButton.Click -= this.Restore_Click;
+            // Mono drops the anchoring of buttons whose handles are created while they are hidden,
+            // so the tool icon is put against the right padding edge anew.
+            _toolIcon.Left = Width - _toolIcon.Width - Padding.Right;
             if (maximized)
             {
                 _maxRestButton.BackgroundImage = Properties.Resources.Restore;
@@ -538,7 +537,9 @@ namespace C1.Win.Layout
             {
                 requestedHeight = buttonHeight;
             }
-            if (Height != requestedHeight)
+            // Mono lays the panel out as soon as it gets a parent, before docking has placed it, so
+            // a later change of Top also moves the siblings.
+            if (Height != requestedHeight || requestedHeight + Top != _moved)
             {
                 // The flag blocks re-entry: setting Height and moving siblings raise layout again,
                 // and Remove sets it so that detaching from the parent moves nothing twice.
