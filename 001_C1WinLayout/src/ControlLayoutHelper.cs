@@ -127,11 +127,8 @@ namespace C1.Win.Layout
 		/// </summary>
 		internal static void Clear(Control control)
 		{
-			foreach (Control child in control.Controls.Cast<Control>().ToArray())
-			{
-				if (!DecorationTypes.Any(t => t.IsInstanceOfType(child)))
-					control.Controls.Remove(child);
-			}
+			foreach (Control child in GetChildrenExcept(control, DecorationTypes))
+				control.Controls.Remove(child);
 		}
 
 		internal bool IsItemContainer(object itemContainer)
@@ -195,7 +192,8 @@ namespace C1.Win.Layout
 
 		/// <summary>
 		/// Returns the item container with this id, creating it in the layout's container when it is
-		/// missing. In a table a new container gets the first free cell, row by row.
+		/// missing. In a table a new container gets the first free cell, row by row, and fills it, so
+		/// that its size follows the cells it spans.
 		/// </summary>
 		internal Control CreateItemContainer(string id)
 		{
@@ -212,6 +210,7 @@ namespace C1.Win.Layout
 					while (table.GetControlFromPosition(cell % columns, cell / columns) != null)
 						cell++;
 					table.SetCellPosition(itemContainer, new TableLayoutPanelCellPosition(cell % columns, cell / columns));
+					itemContainer.Dock = DockStyle.Fill;
 				}
 				Control.Controls.Add(itemContainer);
 			}
@@ -328,7 +327,12 @@ namespace C1.Win.Layout
 
 		internal Control[] GetDetachingControls(Control itemContainer, Type[] excludedTypes)
 		{
-			return itemContainer.Controls.Cast<Control>().Where(x => !excludedTypes.Any(t => t.IsInstanceOfType(x))).ToArray();
+			return GetChildrenExcept(itemContainer, excludedTypes);
+		}
+
+		private static Control[] GetChildrenExcept(Control control, Type[] excludedTypes)
+		{
+			return control.Controls.Cast<Control>().Where(x => !excludedTypes.Any(t => t.IsInstanceOfType(x))).ToArray();
 		}
 
 		#endregion

@@ -403,7 +403,7 @@ namespace C1.Win.Layout
                 panel.SendToBack();
                 // The panel starts at Height 0, so this first layout pass sets its real height and
                 // pushes the existing children down before the first paint.
-                panel.PerformLayout(); // runs OnLayout to make sure it gets last control/size update; a direct OnLayout call stops Mono from moving the anchored buttons
+                panel.OnLayout(new LayoutEventArgs(panel, null)); // call OnLayout to make sure it gets last control/size update
                 panel.Invalidate(true); // need to have paint redone if one is disposed
             }
             return panel;
