@@ -138,10 +138,6 @@ namespace C1.Util.Licensing
 		/// </summary>
 		public static void ShowAboutBox(object control)
 		{
-			if (control == null)
-			{
-				throw new ArgumentNullException(nameof(control));
-			}
 			Type type = control.GetType();
 			C1AboutNameAttribute about = (C1AboutNameAttribute)Attribute.GetCustomAttribute(type, typeof(C1AboutNameAttribute), true);
 			string product = about?.Name ?? type.Name;

@@ -207,14 +207,6 @@ namespace C1.Win.C1SplitContainer
 		/// </summary>
 		public void Insert(int index, C1SplitterPanel panel)
 		{
-			if (panel == null)
-			{
-				throw new ArgumentNullException(nameof(panel));
-			}
-			if (index < 0 || index > _panels.Count)
-			{
-				throw new ArgumentOutOfRangeException(nameof(index));
-			}
 			BeginUpdate();
 			try
 			{
@@ -343,10 +335,6 @@ namespace C1.Win.C1SplitContainer
 			get { return _minHeight; }
 			set
 			{
-				if (value < 0)
-				{
-					throw new ArgumentOutOfRangeException(nameof(value));
-				}
 				if (_minHeight != value)
 				{
 					_minHeight = value;
@@ -364,10 +352,6 @@ namespace C1.Win.C1SplitContainer
 			get { return _dock; }
 			set
 			{
-				if (!Enum.IsDefined(typeof(PanelDockStyle), value))
-				{
-					throw new InvalidEnumArgumentException(nameof(value), (int)value, typeof(PanelDockStyle));
-				}
 				if (_dock != value)
 				{
 					_dock = value;
