@@ -68,6 +68,7 @@ public class ImporterTests
         XElement total = FieldNamed(report, "TotalText");
         Assert.Equal("\"Total: \" & Sum(Amount)", (string)total.Element("Text"));
         Assert.Equal("-1", (string)total.Element("Calculated"));
+        Assert.Equal("\"Page \" & Page & \" of \" & Pages", (string)FieldNamed(report, "PageText").Element("Text"));
         XElement title = FieldNamed(report, "Title");
         Assert.Equal("Customers by country", (string)title.Element("Text"));
         Assert.Equal("0", (string)title.Element("Calculated"));

@@ -183,13 +183,15 @@ namespace ReportDesignerApp.Util
             return embedsField ? string.Join(" & ", parts) : null;
         }
 
-        // An embedded field is named by its formula form: a formula or summary the report defines, else {Table.Field}.
+        // An embedded field is named by its formula form: a formula or summary the report defines, a special field
+        // such as PageNumber, else {Table.Field}.
         static string FieldExpression(ReportDocument doc, string formulaForm)
         {
             FieldDefinition field = doc.DataDefinition.FormulaFields.Cast<FieldDefinition>()
                 .Concat(doc.DataDefinition.SummaryFields)
                 .FirstOrDefault(f => f.FormulaName == formulaForm);
-            return field != null ? Expression(field) : TableField.Replace(formulaForm, "$1");
+            string special = SpecialFields.FirstOrDefault(s => s.Key.ToString() == formulaForm).Value;
+            return field != null ? Expression(field) : special ?? TableField.Replace(formulaForm, "$1");
         }
 
         static string Expression(FieldDefinition field)
