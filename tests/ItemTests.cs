@@ -1,4 +1,5 @@
 using System.ComponentModel;
+using System.Drawing;
 using System.Globalization;
 using System.Linq;
 using System.Reflection;
@@ -87,6 +88,23 @@ namespace Tests
 			_dashboard.LayoutType = LayoutType.Split;
 			Assert.True(b.Visible);
 			Assert.True(a.Width < _dashboard.ClientSize.Width);
+		}
+
+		[Fact]
+		public void GridItemInTheSecondRowFillsTheDashboardUntilRestored()
+		{
+			_dashboard.LayoutType = LayoutType.Grid;
+			Control[] items = { Add("a"), Add("b"), Add("c"), Add("d") };
+			TableLayoutPanel grid = _dashboard.GridLayoutControl;
+			Application.DoEvents();
+			Rectangle[] bounds = items.Select(x => x.Bounds).ToArray();
+			_dashboard.Maximize(_dashboard.Items["d"]);
+			Application.DoEvents();
+			Assert.Equal(grid.DisplayRectangle.Size - items[3].Margin.Size, items[3].Size);
+			_dashboard.Restore();
+			Application.DoEvents();
+			Assert.Equal(bounds, items.Select(x => x.Bounds).ToArray());
+			Assert.Equal(new TableLayoutPanelCellPosition(0, 1), grid.GetPositionFromControl(items[3]));
 		}
 
 		[Fact]

@@ -86,14 +86,23 @@ namespace Tests
 			Mouse(Move, a, a.Width + 200, a.Height - 10);
 			Mouse(Up, a, a.Width + 200, a.Height - 10);
 			Assert.Equal(new Size(300, 90), a.Size);
+		}
 
+		[Fact]
+		public void GridItemWidenedOverAnotherMovesItToAFreeCell()
+		{
 			_dashboard.LayoutType = LayoutType.Grid;
-			a = Container("a");
+			Control a = Add("a");
+			Control b = Add("b");
+			Add("c");
 			Mouse(Move, a, a.Width - 2, 50);
 			Mouse(Down, a, a.Width - 2, 50);
 			Mouse(Move, a, a.Width + 100, 50);
 			Mouse(Up, a, a.Width + 100, 50);
-			Assert.Equal(2, _dashboard.GridLayoutControl.GetColumnSpan(a));
+			TableLayoutPanel grid = _dashboard.GridLayoutControl;
+			Assert.Equal(2, grid.GetColumnSpan(a));
+			Assert.Equal(new TableLayoutPanelCellPosition(0, 1), grid.GetPositionFromControl(b));
+			Assert.False(a.Bounds.IntersectsWith(b.Bounds));
 		}
 	}
 }

@@ -46,6 +46,7 @@ namespace C1.Win.Layout
 		private Size _maximizedSize;
 		private TableLayoutPanelCellPosition _maximizedCell;
 		private Size _maximizedSpan;
+		private int _maximizedIndex;
 		private List<Control> _hidden = new List<Control>();
 		private Control[] _initItemContainers = new Control[0];
 		private ContextMenuStrip _contextMenu;
@@ -205,16 +206,30 @@ namespace C1.Win.Layout
 				TableLayoutPanel table = Control as TableLayoutPanel;
 				if (table != null)
 				{
-					int columns = Math.Max(1, table.ColumnCount);
-					int cell = 0;
-					while (table.GetControlFromPosition(cell % columns, cell / columns) != null)
-						cell++;
-					table.SetCellPosition(itemContainer, new TableLayoutPanelCellPosition(cell % columns, cell / columns));
+					table.SetCellPosition(itemContainer, FirstFreeCell(table, itemContainer));
 					itemContainer.Dock = DockStyle.Fill;
 				}
 				Control.Controls.Add(itemContainer);
 			}
 			return itemContainer;
+		}
+
+		/// <summary>
+		/// The first cell, row by row, from which the control with its spans covers no cell of
+		/// another control of the table.
+		/// </summary>
+		internal static TableLayoutPanelCellPosition FirstFreeCell(TableLayoutPanel table, Control control)
+		{
+			int columns = Math.Max(1, table.ColumnCount);
+			Size span = new Size(Math.Min(table.GetColumnSpan(control), columns), table.GetRowSpan(control));
+			Rectangle[] taken = table.Controls.Cast<Control>().Where(c => c != control && table.GetColumn(c) >= 0 && table.GetRow(c) >= 0)
+				.Select(c => new Rectangle(table.GetColumn(c), table.GetRow(c), table.GetColumnSpan(c), table.GetRowSpan(c))).ToArray();
+			for (int cell = 0; ; cell++)
+			{
+				Rectangle area = new Rectangle(new Point(cell % columns, cell / columns), span);
+				if (area.Right <= columns && !taken.Any(r => r.IntersectsWith(area)))
+					return new TableLayoutPanelCellPosition(area.X, area.Y);
+			}
 		}
 
 		internal void RemoveItemContainer(string id)
@@ -466,6 +481,9 @@ namespace C1.Win.Layout
 			{
 				_maximizedCell = table.GetCellPosition(control);
 				_maximizedSpan = new Size(table.GetColumnSpan(control), table.GetRowSpan(control));
+				// Mono's table gives a cell to the first control set there, hidden or not.
+				_maximizedIndex = table.Controls.GetChildIndex(control);
+				table.Controls.SetChildIndex(control, 0);
 				table.SetCellPosition(control, new TableLayoutPanelCellPosition(0, 0));
 				table.SetColumnSpan(control, Math.Max(table.ColumnCount, table.GetColumnWidths().Length));
 				table.SetRowSpan(control, Math.Max(table.RowCount, table.GetRowHeights().Length));
@@ -488,6 +506,7 @@ namespace C1.Win.Layout
 				table.SetColumnSpan(control, _maximizedSpan.Width);
 				table.SetRowSpan(control, _maximizedSpan.Height);
 				table.SetCellPosition(control, _maximizedCell);
+				table.Controls.SetChildIndex(control, _maximizedIndex);
 			}
 			control.Size = _maximizedSize;
 			foreach (Control other in _hidden)

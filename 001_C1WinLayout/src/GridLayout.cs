@@ -176,6 +176,11 @@ namespace C1.Win.Layout
 				col_span++;
 			}
 			_container.SetColumnSpan(item, col_span);
+			// An item whose cells the new spans cover moves to the first free cell.
+			Rectangle area = new Rectangle(column, row, col_span, row_span);
+			foreach (Control other in _container.Controls.Cast<Control>().Where(c => c != item && area.IntersectsWith(
+				new Rectangle(_container.GetColumn(c), _container.GetRow(c), _container.GetColumnSpan(c), _container.GetRowSpan(c)))).ToArray())
+				_container.SetCellPosition(other, ControlLayoutHelper.FirstFreeCell(_container, other));
 			// A docked-Fill item takes its size from its cells, so explicit bounds are set only
 			// for other dock styles.
 			if (item.Dock != DockStyle.Fill)
