@@ -32,7 +32,7 @@ namespace DashboardExample
 			layoutType.SelectedIndexChanged += (s, e) => _dashboard.LayoutType = (LayoutType)layoutType.SelectedItem;
 			bar.Controls.Add(layoutType);
 			AddButton(bar, "Save layout", () => _dashboard.SaveLayout(_fileName));
-			AddButton(bar, "Load layout", () => _dashboard.LoadLayout(_fileName));
+			AddButton(bar, "Load layout", () => { if (File.Exists(_fileName)) _dashboard.LoadLayout(_fileName); });
 			AddButton(bar, "Maximize first", () => _dashboard.Maximize(_dashboard.Items[0]));
 			AddButton(bar, "Restore", _dashboard.Restore);
 			Controls.Add(_dashboard);
