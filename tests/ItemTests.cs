@@ -66,6 +66,26 @@ namespace Tests
 		}
 
 		[Fact]
+		public void RemovedOrClearedItemsLeaveEveryLayout()
+		{
+			foreach (string id in new[] { "a", "b", "c", "d" })
+				Add(id);
+			_dashboard.Items.Remove("b");
+			_dashboard.LayoutType = LayoutType.Grid;
+			Assert.Equal(new[] { "a", "c", "d" }, Ids());
+			_dashboard.Items.Remove("c");
+			_dashboard.LayoutType = LayoutType.Flow;
+			Assert.Equal(new[] { "a", "d" }, Ids());
+			_dashboard.Items.Clear();
+			_dashboard.LayoutType = LayoutType.Split;
+			Assert.Empty(Ids());
+			Add("e");
+			_dashboard.Items.Clear();
+			_dashboard.LayoutType = LayoutType.Grid;
+			Assert.Empty(Ids());
+		}
+
+		[Fact]
 		public void MaximizedItemFillsTheDashboardUntilRestored()
 		{
 			Control a = Add("a");

@@ -627,6 +627,17 @@ namespace C1.Win.Layout
 
         private void Remove(ILayout sender, string id)
         {
+            // Like Add: an item taken out of one layout is taken out of every other layout that
+            // holds a container with its id.
+            if (Undoing || _initializing || _updating)
+                return;
+            _updating = true;
+            foreach (ILayout layout in _layouts)
+            {
+                if (layout != sender && layout.FindItemContainer(id) != null)
+                    layout.RemoveItemContainer(id);
+            }
+            _updating = false;
         }
 
         private void Synchronize(ILayout sender, string oldId, string newId = null)

@@ -241,6 +241,15 @@ namespace C1.Win.Layout
 			_remove?.Invoke(Layout, id);
 		}
 
+		/// <summary>
+		/// Reports items taken out of the dashboard so the other layouts drop their containers.
+		/// </summary>
+		internal void ItemsRemoved(params string[] ids)
+		{
+			foreach (string id in ids)
+				_remove?.Invoke(Layout, id);
+		}
+
 		internal void SetDelegates(AddRemoveItemContainerDelegate add, AddRemoveItemContainerDelegate remove, SynchronizeItemContainerDelegate sync)
 		{
 			_add = add;

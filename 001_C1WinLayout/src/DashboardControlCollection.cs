@@ -62,8 +62,10 @@ namespace C1.Win.Layout
 
         public override void Clear()
         {
+            string[] ids = this.Select(item => item.Id).ToArray();
             ControlLayoutHelper.Clear(_control);
             Dirty = true;
+            _helper.ItemsRemoved(ids);
         }
 
         public override void InsertBefore(string id, DashboardItem newItem)
@@ -102,6 +104,7 @@ namespace C1.Win.Layout
             {
                 _control.Controls.Remove(existingItem.ItemContainer as Control);
                 Dirty = true;
+                _helper.ItemsRemoved(id);
                 return true;
             }
             // An unknown id is not an error here; false reports that nothing was removed.

@@ -374,6 +374,7 @@ namespace C1.Win.Layout
 					container.Parent = null;
 				}
 			}
+			_helper.ItemsRemoved(id);
 		}
 
 		bool ILayout.IsItemContainer(object itemContainer)
@@ -673,11 +674,13 @@ namespace C1.Win.Layout
 
 		public override void Clear()
 		{
+			string[] ids = this.Select(item => item.Id).ToArray();
 			_container.Panels.BeginUpdate();
 			_container.Panels.Clear();
 			_container.Controls.Clear();
 			_container.Panels.EndUpdate();
 			Dirty = true;
+			_helper.ItemsRemoved(ids);
 		}
 
 		public override void InsertBefore(string id, DashboardItem newItem)
@@ -715,6 +718,7 @@ namespace C1.Win.Layout
 				panel.SplitContainer.Panels.Remove(panel);
 
 				Dirty = true;
+				_helper.ItemsRemoved(id);
 				return true;
 			}
 			return false;
