@@ -238,7 +238,7 @@ namespace C1.Win.Layout
 			if (itemContainer == null)
 				return;
 			itemContainer.Parent.Controls.Remove(itemContainer);
-			_remove?.Invoke(Layout, id);
+			ItemsRemoved(id);
 		}
 
 		/// <summary>
