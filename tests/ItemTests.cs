@@ -16,10 +16,14 @@ namespace Tests
 	/// </summary>
 	public class ItemTests : DashboardFixture
 	{
+		private ControlLayoutHelper Helper()
+		{
+			return (ControlLayoutHelper)_dashboard.CurrentLayout.GetType().GetField("_helper", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(_dashboard.CurrentLayout);
+		}
+
 		private ContextMenuStrip ToolIconMenu()
 		{
-			var helper = (ControlLayoutHelper)_dashboard.CurrentLayout.GetType().GetField("_helper", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(_dashboard.CurrentLayout);
-			return helper.GetContextMenuForToolIcon();
+			return Helper().GetContextMenuForToolIcon();
 		}
 
 		private class Resources : ResourceManager
@@ -38,6 +42,11 @@ namespace Tests
 			CaptionPanel caption = a.Controls.OfType<CaptionPanel>().Single();
 			Assert.Equal("Alpha", _dashboard.GetCaption(a));
 			Assert.Equal(caption.Bottom, Box("a").Top);
+			// Of two caption bars in one item, the second is taken out.
+			new CaptionPanel(Helper()) { Dock = DockStyle.Top, Parent = a };
+			_dashboard.SetCaption(a, "Alpha");
+			Assert.Same(caption, a.Controls.OfType<CaptionPanel>().Single());
+			Assert.False(caption.IsDisposed);
 
 			_dashboard.LayoutType = LayoutType.Grid;
 			Control gridA = Container("a");

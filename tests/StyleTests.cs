@@ -171,10 +171,12 @@ namespace Tests
 			var styles = _dashboard.Styles;
 			styles.Common.BackColor = Color.Transparent;
 			Assert.Equal(SystemColors.Control, styles.Common.BackColor);
-			// Common and header count their back colour only; the item container every value.
+			// Every style counts each of its values, so a change of one alone is serialized.
 			styles.Common.Padding = 7;
-			styles.ContainerHeader.ForeColor = Color.Red;
-			Assert.True(styles.Common.IsDefault && styles.ContainerHeader.IsDefault && styles.IsDefault);
+			styles.ContainerHeader.Hot.ForeColor = Color.Red;
+			Assert.False(styles.Common.IsDefault);
+			Assert.False(styles.ContainerHeader.IsDefault || styles.IsDefault);
+			Call("ResetStyles");
 			styles.Common.BackColor = Color.Beige;
 			styles.ContainerHeader.BackColor = Color.Navy;
 			styles.ItemContainer.PlaceHolderColor = Color.Red;

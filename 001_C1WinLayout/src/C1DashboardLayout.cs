@@ -724,6 +724,7 @@ namespace C1.Win.Layout
                 _themeProvider.PropertyChanged -= _themeProvider_PropertyChanged;
                 _themeProvider.Dispose();
                 _themeProvider = null;
+                _dragPanel.Dispose();
             }
             base.Dispose(disposing);
         }

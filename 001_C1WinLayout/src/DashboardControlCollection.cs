@@ -264,8 +264,8 @@ namespace C1.Win.Layout
                         }
                         else // remove dup
                         {
-                            toolIconBox.Parent = null;
-                            toolIconBox.Dispose();
+                            child.Parent = null;
+                            child.Dispose();
                         }
                     }
                 }
@@ -393,7 +393,7 @@ namespace C1.Win.Layout
                     }
                     else // remove dup
                     {
-                        panel.Remove();
+                        (child as CaptionPanel).Remove();
                     }
                 }
             }

@@ -107,12 +107,12 @@ namespace C1.Win.Layout.Styles
         }
 
         /// <summary>
-        /// Only the background color counts here, so a changed padding or margin alone still
-        /// reports the style as default.
+        /// Padding, margins and background color all count, so a style with any of them changed
+        /// is serialized.
         /// </summary>
         internal override bool IsDefault
         {
-            get { return !ShouldSerializeBackColor(); }
+            get { return !ShouldSerializeBackColor() && !ShouldSerializePadding() && !ShouldSerializeMargins(); }
         }
 
         /// <summary>
@@ -311,12 +311,12 @@ namespace C1.Win.Layout.Styles
         }
 
         /// <summary>
-        /// ForeColor is ignored here, so a header whose only change is ForeColor still reports
-        /// itself as default.
+        /// BackColor and ForeColor both count, so a header whose only change is ForeColor is
+        /// serialized.
         /// </summary>
         internal override bool IsDefault
         {
-            get { return !ShouldSerializeBackColor(); }
+            get { return !ShouldSerializeBackColor() && !ShouldSerializeForeColor(); }
         }
 
         internal override void ApplyTheme(object newTheme)
