@@ -260,9 +260,9 @@ namespace C1.Win.Layout
 			_helper.RemoveItemContainer(id);
 		}
 
-		void ILayout.UseOptions(DashboardOptions style)
+		void ILayout.UseOptions(DashboardOptions options)
 		{
-			_helper.Options = style;
+			_helper.Options = options;
 		}
 
 		void ILayout.Maximize(object itemContainer)
@@ -294,11 +294,11 @@ namespace C1.Win.Layout
 			XmlElement ndLayout = doc.CreateElement("FlowLayout");
 			XmlElement ndItems = doc.CreateElement("DashboardItems");
 
-			foreach (DashboardItem DashboardItem in layout.Items)
+			foreach (DashboardItem item in layout.Items)
 			{
-				Control itemContainer = (Control)DashboardItem.ItemContainer;
+				Control itemContainer = (Control)item.ItemContainer;
 				XmlElement ndItem = doc.CreateElement("Item");
-				ndItem.SetAttribute("Id", DashboardItem.Id);
+				ndItem.SetAttribute("Id", item.Id);
 				ndItem.SetAttribute("Bounds", new RectangleConverter().ConvertToString(layout.GetBounds(itemContainer)));
 
 				// Child index is what fixes an item's place in a flow, so it is saved next to the
@@ -388,7 +388,7 @@ namespace C1.Win.Layout
 		/// <summary>
 		///     <para>This member overrides <see cref="Control.Dock"/>. </para>
 		/// </summary>
-		/// by <para>The value which determines how a control is docked within its parent control. </para>
+		/// <value><para>The value which determines how a control is docked within its parent control. </para></value>
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		[Browsable(false)]
 		public override DockStyle Dock

@@ -157,27 +157,27 @@ namespace C1.Win.Layout
 			// Counts the rows from the item's row whose summed heights first reach the requested
 			// height. With rows of 100 px and a height of 150, the span is 2. If the rows run out,
 			// the span ends one past the last row.
-			int _y = 0;
-			int row_span = 1;
+			int spannedHeight = 0;
+			int rowSpan = 1;
 			for (int t = row; t < rowHeights.Length; t++)
 			{
-				_y += rowHeights[t];
-				if (_y >= yChange) break;
-				row_span++;
+				spannedHeight += rowHeights[t];
+				if (spannedHeight >= yChange) break;
+				rowSpan++;
 			}
-			_container.SetRowSpan(item, row_span);
+			_container.SetRowSpan(item, rowSpan);
 
-			int _x = 0;
-			int col_span = 1;
+			int spannedWidth = 0;
+			int colSpan = 1;
 			for (int l = column; l < colWidths.Length; l++)
 			{
-				_x += colWidths[l];
-				if (_x >= xChange) break;
-				col_span++;
+				spannedWidth += colWidths[l];
+				if (spannedWidth >= xChange) break;
+				colSpan++;
 			}
-			_container.SetColumnSpan(item, col_span);
+			_container.SetColumnSpan(item, colSpan);
 			// An item whose cells the new spans cover moves to the first free cell.
-			Rectangle area = new Rectangle(column, row, col_span, row_span);
+			Rectangle area = new Rectangle(column, row, colSpan, rowSpan);
 			foreach (Control other in _container.Controls.Cast<Control>().Where(c => c != item && area.IntersectsWith(
 				new Rectangle(_container.GetColumn(c), _container.GetRow(c), _container.GetColumnSpan(c), _container.GetRowSpan(c)))).ToArray())
 				_container.SetCellPosition(other, ControlLayoutHelper.FirstFreeCell(_container, other));
@@ -279,26 +279,26 @@ namespace C1.Win.Layout
 				{
 					ic = _container.GetControlFromPosition(cell.X, cell.Y);
 				}
-				Rectangle rF = new Rectangle(pos.Column, pos.Row, _container.GetColumnSpan(_placeHolder), _container.GetRowSpan(_placeHolder));
-				Rectangle rN = new Rectangle(cell, new Size(_container.GetColumnSpan(_placeHolder), _container.GetRowSpan(_placeHolder)));
-				var intsect = Rectangle.Intersect(rF, rN);
+				Rectangle oldArea = new Rectangle(pos.Column, pos.Row, _container.GetColumnSpan(_placeHolder), _container.GetRowSpan(_placeHolder));
+				Rectangle newArea = new Rectangle(cell, new Size(_container.GetColumnSpan(_placeHolder), _container.GetRowSpan(_placeHolder)));
+				var overlap = Rectangle.Intersect(oldArea, newArea);
 				// Cells of the placeholder's old area that the new area does not cover. Items
 				// displaced from the new area may move only into these cells.
 				List<Point> rest = new List<Point>();
-				for (int x = rF.Left; x < rF.Right; x++)
+				for (int x = oldArea.Left; x < oldArea.Right; x++)
 				{
-					for (int y = rF.Top; y < rF.Bottom; y++)
+					for (int y = oldArea.Top; y < oldArea.Bottom; y++)
 					{
 						Point p = new Point(x, y);
-						if (!intsect.Contains(p))
+						if (!overlap.Contains(p))
 							rest.Add(p);
 					}
 				}
 				List<Control> newItemsAtPos = new List<Control>();
 				Dictionary<Control, Size> itemSpanPairs = new Dictionary<Control, Size>();
-				for (int x = rN.Left; x < rN.Right; x++)
+				for (int x = newArea.Left; x < newArea.Right; x++)
 				{
-					for (int y = rN.Top; y < rN.Bottom; y++)
+					for (int y = newArea.Top; y < newArea.Bottom; y++)
 					{
 						Control ctrl = _container.GetControlFromPosition(x, y);
 						if (ctrl != null && ctrl != _placeHolder)
@@ -311,8 +311,8 @@ namespace C1.Win.Layout
 						}
 					}
 				}
-				List<Control> cs = new List<Control>();
-				List<Point> ps = new List<Point>();
+				List<Control> movedItems = new List<Control>();
+				List<Point> movedCells = new List<Point>();
 				// calc check and move
 				foreach (var ctrl in newItemsAtPos)
 				{
@@ -320,7 +320,7 @@ namespace C1.Win.Layout
 					// Each displaced item takes the first free spot where its whole span fits
 					// inside the remaining cells; the cells it uses are then taken away, so two
 					// items never share a cell.
-					for (int i = 0; i < rest.Count(); i++)
+					for (int i = 0; i < rest.Count; i++)
 					{
 						var point = rest[i];
 						Rectangle r = new Rectangle(point, ctrlSpan);
@@ -336,8 +336,8 @@ namespace C1.Win.Layout
 
 						if (containsAll)
 						{
-							cs.Add(ctrl);
-							ps.Add(point);
+							movedItems.Add(ctrl);
+							movedCells.Add(point);
 							for (int x = r.Left; x < r.Right; x++)
 							{
 								for (int y = r.Top; y < r.Bottom; y++)
@@ -352,16 +352,16 @@ namespace C1.Win.Layout
 
 				// The move happens only if every displaced item found room; otherwise the grid is
 				// left unchanged.
-				if (cs.Count() == newItemsAtPos.Count())
+				if (movedItems.Count == newItemsAtPos.Count)
 				{
 					var childIndex = _container.Controls.GetChildIndex(_placeHolder);
 					// move:
-					for (int i = 0; i < cs.Count; i++)
+					for (int i = 0; i < movedItems.Count; i++)
 					{
 						// Displaced items are given consecutive child indexes starting at the
 						// placeholder's index, keeping their order near the placeholder's slot.
-						_container.Controls.SetChildIndex(cs[i], childIndex + i);
-						_container.SetCellPosition(cs[i], new TableLayoutPanelCellPosition(ps[i].X, ps[i].Y));
+						_container.Controls.SetChildIndex(movedItems[i], childIndex + i);
+						_container.SetCellPosition(movedItems[i], new TableLayoutPanelCellPosition(movedCells[i].X, movedCells[i].Y));
 					}
 
 					if (ic != null)
@@ -506,11 +506,11 @@ namespace C1.Win.Layout
 			XmlElement ndLayout = doc.CreateElement("GridLayout");
 			XmlElement ndItems = doc.CreateElement("DashboardItems");
 
-			foreach (DashboardItem DashboardItem in layout.Items)
+			foreach (DashboardItem item in layout.Items)
 			{
-				Control itemContainer = (Control)DashboardItem.ItemContainer;
+				Control itemContainer = (Control)item.ItemContainer;
 				XmlElement ndItem = doc.CreateElement("Item");
-				ndItem.SetAttribute("Id", DashboardItem.Id);
+				ndItem.SetAttribute("Id", item.Id);
 				ndItem.SetAttribute("Bounds", new RectangleConverter().ConvertToString(layout.GetBounds(itemContainer)));
 
 				TableLayoutPanelCellPosition cellPosition = _container.GetPositionFromControl(itemContainer);
@@ -588,21 +588,21 @@ namespace C1.Win.Layout
 		private Point GetPosFromPoint(Point point)
 		{
 			int width = 0, height = 0;
-			var ColWidth = _container.GetColumnWidths();
-			var RowHeight = _container.GetRowHeights();
+			var colWidths = _container.GetColumnWidths();
+			var rowHeights = _container.GetRowHeights();
 			int y = -1, x = -1;
-			for (int i = 0; i < ColWidth.Length; i++)
+			for (int i = 0; i < colWidths.Length; i++)
 			{
-				width += ColWidth[i];
+				width += colWidths[i];
 				if (point.X < width)
 				{
 					x = i;
 					break;
 				}
 			}
-			for (int i = 0; i < RowHeight.Length; i++)
+			for (int i = 0; i < rowHeights.Length; i++)
 			{
-				height += RowHeight[i];
+				height += rowHeights[i];
 				if (point.Y < height)
 				{
 					y = i;
@@ -641,7 +641,7 @@ namespace C1.Win.Layout
 		/// <summary>
 		///     <para>This member overrides <see cref="Control.Dock"/>. </para>
 		/// </summary>
-		/// by <para>The value which determines how a control is docked within its parent control. </para>
+		/// <value><para>The value which determines how a control is docked within its parent control. </para></value>
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		[Browsable(false)]
 		public override DockStyle Dock
