@@ -118,7 +118,7 @@ namespace C1.Win.Layout
 			_container.SuspendLayout();
 			try
 			{
-				C1SplitterPanel panel = (itemContainer as C1SplitterPanel);
+				C1SplitterPanel panel = itemContainer as C1SplitterPanel;
 
 				// Hovering over the placeholder itself changes nothing.
 				if (panel == _placeHolder)
@@ -128,14 +128,7 @@ namespace C1.Win.Layout
 
 				if (panel == null)
 				{
-					if (pt.IsEmpty)
-					{
-						return;
-					}
-					if (panel == null)
-					{
-						return;
-					}
+					return;
 				}
 
 				C1SplitContainer parent = panel.Parent as C1SplitContainer;
@@ -218,8 +211,6 @@ namespace C1.Win.Layout
 
 				panel.SizeRatio = _placeHolder.SizeRatio;
 				panel.Dock = _placeHolder.Dock;
-
-				return; 
 			}
 			finally
 			{
@@ -421,7 +412,7 @@ namespace C1.Win.Layout
 		/// </summary>
 		void ILayout.SaveLayout(XmlNode node)
 		{
-			ILayout layout = ((ILayout)this);
+			ILayout layout = this;
 			XmlDocument doc = node.OwnerDocument;
 			XmlElement splitLayoutElement = doc.CreateElement("SplitLayout");
 			XmlElement itemsElement = doc.CreateElement("DashboardItems");
@@ -451,7 +442,7 @@ namespace C1.Win.Layout
 		void ILayout.LoadLayout(XmlNode node)
 		{
 			((ISupportInitialize)this).BeginInit();
-			ILayout layout = ((ILayout)this);
+			ILayout layout = this;
 			XmlNode itemsNode = node.SelectSingleNode("DashboardItems");
 
 			// Every panel is first detached from its split container. The items are then
@@ -554,8 +545,8 @@ namespace C1.Win.Layout
 		/// <summary>
 		/// Prevents manual docking values changes.
 		/// </summary>
-		[BrowsableAttribute(false)]
-		[EditorBrowsableAttribute(EditorBrowsableState.Never)]
+		[Browsable(false)]
+		[EditorBrowsable(EditorBrowsableState.Never)]
 		public override DockStyle Dock
 		{
 			get
@@ -604,13 +595,13 @@ namespace C1.Win.Layout
 
 		private C1SplitterPanel CreatePanel(string id, C1SplitterPanel origin)
 		{
-			C1SplitterPanel pan = _layout.CreateItemContainer(id) as C1SplitterPanel;
+			C1SplitterPanel panel = _layout.CreateItemContainer(id) as C1SplitterPanel;
 			if (origin != null)
 			{
-				pan.Dock = origin.Dock;
+				panel.Dock = origin.Dock;
 			}
 
-			return pan;
+			return panel;
 		}
 
 		/// <summary>
@@ -622,7 +613,7 @@ namespace C1.Win.Layout
 			C1SplitterPanel panel = null;
 			if (_items.Contains(newItem))
 			{
-				panel = (newItem.ItemContainer as C1SplitterPanel);
+				panel = newItem.ItemContainer as C1SplitterPanel;
 			}
 			else if (this[newItem.Id] != null)
 			{
@@ -649,25 +640,25 @@ namespace C1.Win.Layout
 			{
 				throw new NameNotFoundException();
 			}
-			C1SplitterPanel iPanel = item.ItemContainer as C1SplitterPanel;
-			C1SplitterPanel oPanel = GetPanel(newItem, iPanel);
+			C1SplitterPanel itemPanel = item.ItemContainer as C1SplitterPanel;
+			C1SplitterPanel newPanel = GetPanel(newItem, itemPanel);
 
-			C1SplitContainer oldOwner = oPanel.SplitContainer;
+			C1SplitContainer oldOwner = newPanel.SplitContainer;
 
 			//move existing C1SplitterPanel from the old C1SplitContainer            
-			if (oldOwner.Panels.Contains(oPanel))
+			if (oldOwner.Panels.Contains(newPanel))
 			{
 				oldOwner.Panels.BeginUpdate();
-				oldOwner.Panels.Remove(oPanel);
+				oldOwner.Panels.Remove(newPanel);
 				oldOwner.Panels.EndUpdate();
 			}
 			// The index is read after the move, so it holds when both panels share one container.
-			int iIndex = iPanel.SplitContainer.Panels.IndexOf(iPanel);
+			int itemIndex = itemPanel.SplitContainer.Panels.IndexOf(itemPanel);
 
-			iPanel.SplitContainer.Panels.BeginUpdate();
-			iPanel.SplitContainer.Panels.Insert(((after) ? iIndex + 1 : iIndex), oPanel);
-			oPanel.Dock = iPanel.Dock;
-			iPanel.SplitContainer.Panels.EndUpdate();
+			itemPanel.SplitContainer.Panels.BeginUpdate();
+			itemPanel.SplitContainer.Panels.Insert(after ? itemIndex + 1 : itemIndex, newPanel);
+			newPanel.Dock = itemPanel.Dock;
+			itemPanel.SplitContainer.Panels.EndUpdate();
 
 			Dirty = true;
 		}
@@ -697,7 +688,7 @@ namespace C1.Win.Layout
 		{
 			// The new panel copies the dock of the last item so the split keeps its orientation.
 			// The first item gets the default dock.
-			C1SplitterPanel last = ((Count > 0) ? (C1SplitterPanel)this[Count - 1].ItemContainer : null);
+			C1SplitterPanel last = Count > 0 ? (C1SplitterPanel)this[Count - 1].ItemContainer : null;
 			C1SplitterPanel panel = CreatePanel(id, last);
 
 			panel.Controls.AddRange(items.Cast<Control>().ToArray());
