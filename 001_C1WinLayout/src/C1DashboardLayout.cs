@@ -38,7 +38,7 @@ namespace C1.Win.Layout
         private List<ILayout> _layouts;
         private MessageFilter _messageFilter;
         private object _lastItemContainer;
-        private bool _lMouse;
+        private bool _leftButtonDown;
         private Rectangle _lastRect;
         private DragType _dragType;
         private Point _lastMouse;
@@ -367,7 +367,7 @@ namespace C1.Win.Layout
             // The filter is tied to the handle's lifetime: it is registered when the handle is
             // created and removed when the handle is destroyed, so the application does not keep
             // calling into a control without a handle.
-            _messageFilter = new MessageFilter(new MessageFilter.PreFilterMessageDalagate(PreFilterMessage));
+            _messageFilter = new MessageFilter(new MessageFilter.PreFilterMessageDelegate(PreFilterMessage));
             Application.AddMessageFilter(_messageFilter);
         }
 
@@ -411,7 +411,7 @@ namespace C1.Win.Layout
             // handled only when it comes from this control, the dragged item container or the
             // floating drag panel, otherwise the filter, which is application-wide, would react to
             // clicks in unrelated windows.
-            while (control != null && control != this && (object)control != _draggedItemContainer && control != _dragPanel)
+            while (control != null && control != this && control != _draggedItemContainer && control != _dragPanel)
             {
                 control = control.Parent;
             }
@@ -434,7 +434,7 @@ namespace C1.Win.Layout
 
             if (m.Msg == WM_LBUTTONDOWN)
             {
-                _lMouse = true;
+                _leftButtonDown = true;
                 _dragType = CurrentLayout.CanDrag(_itemContainer, pt);
                 // The starting bounds are captured only when something can be dragged or resized,
                 // and every later resize is computed from this snapshot plus the mouse delta, not
@@ -444,7 +444,7 @@ namespace C1.Win.Layout
             }
             else if (m.Msg == WM_LBUTTONUP)
             {
-                _lMouse = false;
+                _leftButtonDown = false;
                 // The face image is taken from the layout on the first drag move and is owned by
                 // the drag panel, so it is disposed here before the panel is detached and hidden.
                 if (_dragPanel.Image != null)
@@ -466,7 +466,7 @@ namespace C1.Win.Layout
             _updating = true;
             try
             {
-                if (_lMouse)
+                if (_leftButtonDown)
                 {
                     if (_dragType == DragType.Drag)
                     {
@@ -563,7 +563,7 @@ namespace C1.Win.Layout
                     _lastItemContainer = itemContainer;
                     return false;
                 }
-                if (!_lMouse)
+                if (!_leftButtonDown)
                     CurrentLayout.SelectItemContainer(itemContainer);
                 _lastItemContainer = itemContainer;
                 return false;
@@ -738,9 +738,9 @@ namespace C1.Win.Layout
 
         private class MessageFilter : IMessageFilter
         {
-            private PreFilterMessageDalagate _preFilterMessage;
+            private PreFilterMessageDelegate _preFilterMessage;
 
-            public MessageFilter(PreFilterMessageDalagate preFilterMessage)
+            public MessageFilter(PreFilterMessageDelegate preFilterMessage)
             {
                 _preFilterMessage = preFilterMessage;
             }
@@ -750,7 +750,7 @@ namespace C1.Win.Layout
                 return _preFilterMessage(ref m);
             }
 
-            public delegate bool PreFilterMessageDalagate(ref Message m);
+            public delegate bool PreFilterMessageDelegate(ref Message m);
         }
     }
 
