@@ -194,9 +194,9 @@ namespace C1.Win.Layout
                     var itemHeight = value.Height + child.Padding.Vertical;
 
                     if (child.Width < itemWidth)
-                        child.Width = value.Width + child.Padding.Horizontal;
+                        child.Width = itemWidth;
                     if (child.Height < itemHeight)
-                        child.Height = value.Height + child.Padding.Vertical;
+                        child.Height = itemHeight;
                 }
             }
 
@@ -246,10 +246,10 @@ namespace C1.Win.Layout
             {
                 return;
             }
-            var ti = helper.Theme.ItemContainer;
+            var itemContainerStyle = helper.Theme.ItemContainer;
             var options = helper.Options;
 
-            if (ti.ToolIcon != null && options.ToolIconAppearance != ToolIconAppearance.None)
+            if (itemContainerStyle.ToolIcon != null && options.ToolIconAppearance != ToolIconAppearance.None)
             {
                 Control toolIconBox = null;
                 // At most one ToolIconBox should be kept per tile; further ones are detached and

@@ -25,16 +25,16 @@ namespace C1.Win.Layout
 
 		public override void Add(Control value)
 		{
-	        var site = this.Owner.Site;
+	        var site = Owner.Site;
             // Change notifications are raised only when the owner is sited, which means in the
-            // designer; at run time components stays null and no notifications are sent.
-            var components = site != null ? (IComponentChangeService)site.GetService(typeof(IComponentChangeService)) : null;
+            // designer; at run time changeService stays null and no notifications are sent.
+            var changeService = site != null ? (IComponentChangeService)site.GetService(typeof(IComponentChangeService)) : null;
 
 			// Panels are added to the table directly and get no item container of their own.
 			if (value is Panel)
 			{
-			    if (components != null)
-			        components.OnComponentChanging(value, null);
+			    if (changeService != null)
+			        changeService.OnComponentChanging(value, null);
                 base.Add(value);
 			}
 			else
@@ -42,8 +42,8 @@ namespace C1.Win.Layout
 			    // Each container gets a fresh GUID string as its identifier, so two adds of the
 			    // same control type never share a container.
 			    var container = (Control)Layout.CreateItemContainer(Guid.NewGuid().ToString());
-                if (components != null)
-                    components.OnComponentChanging(value, null);
+                if (changeService != null)
+                    changeService.OnComponentChanging(value, null);
                 // The control goes into the container, not into this collection; base.Add is
                 // called only for panels.
                 container.Controls.Add(value);
@@ -64,15 +64,15 @@ namespace C1.Win.Layout
 			        // container of at least 220x120.
 			        var width = value.Width + container.Padding.Horizontal;
 			        var height = value.Height + container.Padding.Vertical;
-                    if (container.Width < width) container.Width = value.Width + container.Padding.Horizontal;
-                    if (container.Height < height) container.Height = value.Height + container.Padding.Vertical;
+                    if (container.Width < width) container.Width = width;
+                    if (container.Height < height) container.Height = height;
 			    }
 			}
 
 			// This is raised for both branches, pairing with the OnComponentChanging call made
 			// earlier.
-			if (components != null)
-                components.OnComponentChanged(value, null, null, null);
+			if (changeService != null)
+                changeService.OnComponentChanged(value, null, null, null);
 		}
 
         void Value_LocationChanged(object sender, EventArgs e)

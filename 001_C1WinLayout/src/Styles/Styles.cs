@@ -463,11 +463,11 @@ namespace C1.Win.Layout.Styles
         internal override void Copy(BaseStyle prototype)
         {
             base.Copy(prototype);
-            var drawer = prototype as ItemContainerStyle;
-            if (drawer != null)
+            var containerPrototype = prototype as ItemContainerStyle;
+            if (containerPrototype != null)
             {
-                this.ToolIcon = drawer.InnerToolIcon;
-                this.PlaceHolderColor = drawer.PlaceHolderColor;
+                this.ToolIcon = containerPrototype.InnerToolIcon;
+                this.PlaceHolderColor = containerPrototype.PlaceHolderColor;
             }
         }
 
