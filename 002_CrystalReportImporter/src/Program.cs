@@ -11,8 +11,8 @@ namespace CrystalReportImporter
 
             bool RAS = false;
             string[] parameters = new string[3];
-            int i, sz = 0;
-            for (i = 0; i < args.Length; i++)
+            int count = 0;
+            for (int i = 0; i < args.Length; i++)
             {
                 if (args[i] == "/RAS")
                     RAS = true;
@@ -20,15 +20,15 @@ namespace CrystalReportImporter
                 {
                     // Extra positional arguments are counted but not stored, so more than three
                     // still fails the count check instead of overflowing the array.
-                    if (sz < parameters.Length)
-                        parameters[sz] = args[i];
-                    sz++;
+                    if (count < parameters.Length)
+                        parameters[count] = args[i];
+                    count++;
                 }
             }
 
             // Exactly three positional arguments are required; "/RAS" may appear anywhere and is
             // not counted.
-            if (sz != 3)
+            if (count != 3)
             {
                 Environment.ExitCode = 1;
                 return;
